@@ -231,6 +231,7 @@ namespace RetrieveWeb
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
 				string temp=sr.ReadToEnd();
+				resp.Close();
 				tbResult.Clear();
 				tbResult.Text=temp;
 			}
@@ -275,6 +276,7 @@ namespace RetrieveWeb
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
 				string temp1=sr.ReadToEnd();
+				resp.Close();
 				tbContent.Clear();
 				tbContent.Text=temp1;
 				
@@ -310,6 +312,7 @@ namespace RetrieveWeb
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
 				temp1=sr.ReadToEnd();
+				resp.Close();
 				tbResult.Clear();
 				tbResult.Text=temp1;
 			}
