@@ -74,9 +74,8 @@ namespace RetrieveWeb.Tests
 		[Fact]
 		public void EncodeUrlEncodesSource()
 		{
-			using(Form1 form=new Form1())
+			using(Form1 form=Open())
 			{
-				form.Show();
 				Assert.Equal("%2b-%2f%3d",Click(form,"btnEncode","tbDest"));
 				form.Controls["tbSource"].Text="a b测试";
 				Assert.Equal("a+b%e6%b5%8b%e8%af%95",Click(form,"btnEncode","tbDest"));
