@@ -231,7 +231,6 @@ namespace RetrieveWeb
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
 				string temp=sr.ReadToEnd();
-				resp.Close();
 				tbResult.Clear();
 				tbResult.Text=temp;
 			}
@@ -240,6 +239,10 @@ namespace RetrieveWeb
 				// A non-success HTTP status also ends up here as a WebException, and only its
 				// message is shown.
 				MessageBox.Show(ex.Message);
+			}
+			finally
+			{
+				if(resp!=null) resp.Close();
 			}
 		}
 
@@ -312,13 +315,16 @@ namespace RetrieveWeb
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
 				temp1=sr.ReadToEnd();
-				resp.Close();
 				tbResult.Clear();
 				tbResult.Text=temp1;
 			}
 			catch(Exception ex)
 			{
 				MessageBox.Show(ex.Message);
+			}
+			finally
+			{
+				if(resp!=null) resp.Close();
 			}
 		}
 

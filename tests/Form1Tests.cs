@@ -53,6 +53,9 @@ namespace RetrieveWeb.Tests
 				Assert.Contains("billno=测试<br>",result);
 				Assert.Contains("choice=2<br>",result);
 				Assert.Matches("^second send....\nJSESSIONID : \\w+\n$",form.Controls["tbOthers"].Text);
+				// A third click waits for a pooled connection if a response is left open.
+				Click(form,"btnTest","tbResult");
+				Assert.Contains("billno=测试<br>",Click(form,"btnTest","tbResult"));
 			}
 		}
 
@@ -68,6 +71,8 @@ namespace RetrieveWeb.Tests
 				Assert.Contains("method: POST",result);
 				Assert.Contains("session: "+session+"<br>",result);
 				Assert.Contains("billno=WHLT0184<br>\nchoice=2<br>\nSubmit22.x=21<br>\nSubmit22.y=8<br>",result);
+				Click(form,"btnSubmit","tbResult");
+				Assert.Contains("method: POST",Click(form,"btnSubmit","tbResult"));
 			}
 		}
 
