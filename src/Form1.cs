@@ -197,8 +197,7 @@ namespace RetrieveWeb
 			// GB2312 is used both to encode the posted body and to decode the reply, while
 			// btnSubmit uses UTF-8.
 			System.Text.Encoding charset=System.Text.Encoding.GetEncoding("GB2312");
-            string postData="billno=WHLT0184&choice=2&Submit22.x=21&Submit22.y=8";
-			postData=tbPostData.Text;
+			string postData=tbPostData.Text;
 			byte[] data=charset.GetBytes(postData);
 			try
 			{
