@@ -224,8 +224,7 @@ namespace RetrieveWeb
 				// resp.Cookies is filled only because the request was given a CookieContainer.
 				foreach(Cookie c in resp.Cookies)
 				{
-					string tt=c.Name+" : "+c.Value+"\n";
-					tbOthers.Text+=tt;
+					tbOthers.Text+=c.Name+" : "+c.Value+"\n";
 				}
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
@@ -271,8 +270,7 @@ namespace RetrieveWeb
 				CookieCollection tempCook=resp.Cookies;
 				foreach(Cookie c in tempCook)
 				{
-					string tt=c.Name+" : "+c.Value+"\n";
-					tbOthers.Text+=tt;
+					tbOthers.Text+=c.Name+" : "+c.Value+"\n";
 				}
 				//读取第一次连接后服务器返回的信息
 				inStream=resp.GetResponseStream();
@@ -287,8 +285,7 @@ namespace RetrieveWeb
 				// The first response's cookies are listed again, so they appear twice in tbOthers.
 				foreach(Cookie c in tempCook)
 				{
-					string tt=c.Name+" : "+c.Value+"\n";
-					tbOthers.Text+=tt;
+					tbOthers.Text+=c.Name+" : "+c.Value+"\n";
 				}
 				req.CookieContainer=new CookieContainer();
 				// The POST carries only the cookies from the first response, in a fresh container.
@@ -308,8 +305,7 @@ namespace RetrieveWeb
 				
 				foreach(Cookie c in resp.Cookies)
 				{
-					string tt=c.Name+" : "+c.Value+"\n";
-					tbOthers.Text+=tt;
+					tbOthers.Text+=c.Name+" : "+c.Value+"\n";
 				}
 				inStream=resp.GetResponseStream();
 				sr=new StreamReader(inStream,charset);
@@ -334,9 +330,8 @@ namespace RetrieveWeb
 
 		private void btnEncode_Click(object sender, System.EventArgs e)
 		{
-			string temp=tbSource.Text;
 			// For the default "+-/=", this gives "%2b-%2f%3d".
-			tbDest.Text=System.Web.HttpUtility.UrlEncode(temp);	
+			tbDest.Text=System.Web.HttpUtility.UrlEncode(tbSource.Text);
 		}
 	}
 }
